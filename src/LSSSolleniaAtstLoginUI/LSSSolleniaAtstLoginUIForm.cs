@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using AxLSSSmzAtstExLib;
 using CALVETIX.SDC.ShSolution.UIComponent.FormComponent;
@@ -152,6 +153,19 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUI
             if (OkBtnClick != null)
             {
                 OkBtnClick(this, e);
+            }
+            // Mono は DialogResult を設定した時点でモーダル画面を閉じ始める。ハンドラが None に
+            // 戻したときは .NET と同じく画面を開いたままにする
+            if (Modal && DialogResult == DialogResult.None)
+            {
+                foreach (string monoField in new[] { "closing", "close_raised" })
+                {
+                    FieldInfo field = typeof(Form).GetField(monoField, BindingFlags.Instance | BindingFlags.NonPublic);
+                    if (field != null)
+                    {
+                        field.SetValue(this, false);
+                    }
+                }
             }
         }
 
