@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using WingSALD_II.LSSSmzAtstLoginUIController;
 using WingSALD_II.LSSSolleniaAtstLoginUI;
 using WingSALD_II.LSSSolleniaAtstLoginUIController;
 using WingSALD_II.SolleniaAtstUser;
@@ -50,6 +51,29 @@ public class UnlockOnWorkThreadTests
             }
         }) { IsBackground = true }.Start();
         return results;
+    }
+
+    [Fact]
+    public void LockScreenClosesOnlyAfterTheRightPassword()
+    {
+        TestData.Server();
+        TestData.LocalUser("alice", "pw", "Alice");
+        var alice = new SolleniaAtstUser { UserID = "alice" };
+        var lockScreen = new LSSSmzAtstLockingUIControllerForm();
+        bool lockedOnLoad = false;
+        List<string> results = null;
+        lockScreen.OnLoadUIForm += (sender, e) =>
+        {
+            lockedOnLoad = SmzUILockMgr.Instance.IsLock;
+            results = AnswerWorkerDialog("wrong", "pw");
+            lockScreen.UnlockBtnClick(lockScreen, e);
+        };
+
+        Assert.True(lockScreen.Locking(alice));
+        Assert.True(lockedOnLoad);
+        Assert.Equal(new[] { "None", "OK" }, results);
+        Assert.False(SmzUILockMgr.Instance.IsLock);
+        Assert.Equal(1, lockScreen.UnlockButtonFlag);
     }
 
     [Fact]

@@ -159,9 +159,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                         // オンラインチェックでNgの時は認証サーバーに残っているユーザ情報を読み込む
                         if (thisForm.SACMgr.UserLoginSafety(ChgPwdUserId) == true)
                         {
-                            // This runs on the calling instance, whose manager may differ from the
-                            // one thisForm just connected.
-                            ReadSmzAttest(user, true);
+                            thisForm.ReadSmzAttest(user, true);
                         }
                         else
                         {
