@@ -59,21 +59,23 @@ public class UnlockOnWorkThreadTests
         TestData.Server();
         TestData.LocalUser("alice", "pw", "Alice");
         var alice = new SolleniaAtstUser { UserID = "alice" };
-        var lockScreen = new LSSSmzAtstLockingUIControllerForm();
-        bool lockedOnLoad = false;
-        List<string> results = null;
-        lockScreen.OnLoadUIForm += (sender, e) =>
+        using (var lockScreen = new LSSSmzAtstLockingUIControllerForm())
         {
-            lockedOnLoad = SmzUILockMgr.Instance.IsLock;
-            results = AnswerWorkerDialog("wrong", "pw");
-            lockScreen.UnlockBtnClick(lockScreen, e);
-        };
+            bool lockedOnLoad = false;
+            List<string> results = null;
+            lockScreen.OnLoadUIForm += (sender, e) =>
+            {
+                lockedOnLoad = SmzUILockMgr.Instance.IsLock;
+                results = AnswerWorkerDialog("wrong", "pw");
+                lockScreen.UnlockBtnClick(lockScreen, e);
+            };
 
-        Assert.True(lockScreen.Locking(alice));
-        Assert.True(lockedOnLoad);
-        Assert.Equal(new[] { "None", "OK" }, results);
-        Assert.False(SmzUILockMgr.Instance.IsLock);
-        Assert.Equal(1, lockScreen.UnlockButtonFlag);
+            Assert.True(lockScreen.Locking(alice));
+            Assert.True(lockedOnLoad);
+            Assert.Equal(new[] { "None", "OK" }, results);
+            Assert.False(SmzUILockMgr.Instance.IsLock);
+            Assert.Equal(1, lockScreen.UnlockButtonFlag);
+        }
     }
 
     [Fact]
