@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AxLSSSmzAtstExLib;
@@ -17,7 +16,7 @@ public class LoginControllerTests
     /// with the OK button at a timer tick of its own. Gives the dialog result seen after each, with
     /// " login" while the server has a logged in user; a dialog still open after them is cancelled.
     /// </summary>
-    public static List<string> Answer(LSSSolleniaAtstLoginUIForm form, string id, params string[] passwords)
+    private static List<string> Answer(LSSSolleniaAtstLoginUIForm form, string id, params string[] passwords)
     {
         var results = new List<string>();
         var next = new Queue<string>(passwords);
