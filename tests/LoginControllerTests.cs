@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using AxLSSSmzAtstExLib;
+using Microsoft.Win32;
 using WingSALD_II.AppSecDB;
 using WingSALD_II.AtstUser;
 using WingSALD_II.ClassAgentLowUtility;
@@ -100,6 +101,29 @@ public class LoginControllerTests
         Assert.True(form.ToggleLock(alice));
         Assert.Equal(new[] { "None", "OK" }, results);
         Assert.False(SolleniaUILockMgr.Instance.IsLock);
+    }
+
+    [Fact]
+    public void ServerDialogLoginEndsWhenTheServerCannotBeConnected()
+    {
+        TestData.Server(TestData.User("alice", "pw", "Alice"));
+        Registry.LocalMachine.DeleteSubKeyTree(TestData.ServerKey);
+        bool result = true;
+        var thread = new System.Threading.Thread(() =>
+        {
+            IAtstUser user = new SolleniaAtstUser();
+            result = new LSSSolleniaAtstLoginUIControllerForm().Login(ref user);
+        });
+        thread.SetApartmentState(System.Threading.ApartmentState.STA);
+        thread.Start();
+        bool ended = thread.Join(10000);
+        if (!ended)
+        {
+            thread.Abort();
+        }
+
+        Assert.True(ended);
+        Assert.False(result);
     }
 
     [Fact]

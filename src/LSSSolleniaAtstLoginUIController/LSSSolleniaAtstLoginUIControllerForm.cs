@@ -133,8 +133,8 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUIController
             {
                 var whileloop = true;
                 // The dialog path is repeated as long as LoginProcSub leaves DialogResult at None
-                // (connection or login failure, or a failed user sync). Only OK or Cancel ends the
-                // loop.
+                // (login failure or a failed user sync). Only OK or Cancel ends the loop; a failed
+                // connection gives Cancel.
                 while (whileloop)
                 {
                     frm.LoginProcSub(dlgmode);
@@ -628,8 +628,9 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUIController
                         }
                         else
                         {
-                            // Connect failed. None keeps the dialog open for another try.
-                            base.DialogResult = DialogResult.None;
+                            // Connect failed. None keeps the modal dialog open for another try;
+                            // the dialog loop in Login has no dialog to wait on, so it gets Cancel.
+                            base.DialogResult = dlgmode ? DialogResult.Cancel : DialogResult.None;
                             // 接続エラー
                             return;
                         }
