@@ -292,8 +292,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                 return false;
             }
             // Error dialogs from the manager stay off while connecting. Every exit from the try
-            // block below sets them back on, except the two early returns after
-            // EnumUserWithDelete.
+            // block below sets them back on.
             SACMgr.ShowErrorMessage = false;
 
             try
@@ -306,6 +305,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                     SACMgr.EnumUserWithDelete();
                     if (SACMgr.ErrorCode != 0)
                     {
+                        SACMgr.ShowErrorMessage = true;
                         return false;
                     }
                 }
@@ -320,10 +320,11 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                 SACMgr.Connected = true;
 
                 int nErrCode = SACMgr.ErrorCode;
+                string ErrString = SACMgr.ErrorString;
 
                 // When the server cannot be reached, the local offline database is tried. The
                 // error message is shown only if that fallback also fails, and it carries the
-                // server's error code, not the local one.
+                // server's error code and text, not the local ones.
                 if (nErrCode != 0)
                 {
                     // AttestServerとの接続が不可の場合はローカルDB(offline)に接続する。
@@ -331,7 +332,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                     if (bRet_local == false)
                     {
                         SACMgr.ShowErrorMessage = true;
-                        string ConnErrMsg = string.Format("ErrorCode:{0}\n{1}", nErrCode, SACMgr.ErrorString);
+                        string ConnErrMsg = string.Format("ErrorCode:{0}\n{1}", nErrCode, ErrString);
                         MessageBox.Show(ConnErrMsg);
                         if (user != null)
                         {
@@ -431,6 +432,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                     SACMgr.EnumUserWithDelete();
                     if (SACMgr.ErrorCode != 0)
                     {
+                        SACMgr.ShowErrorMessage = true;
                         return false;
                     }
                 }
@@ -571,7 +573,7 @@ namespace WingSALD_II.LSSSmzAtstLoginUIController
                 user.IsLoginReady = true;
                 user.IsEnable = false;
             }
-            return false;
+            return true;
         }
 
 
