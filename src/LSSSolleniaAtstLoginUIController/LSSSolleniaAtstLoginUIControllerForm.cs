@@ -23,6 +23,10 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUIController
         /// <summary>   Core部分 </summary>
         public LSSSolleniaAtstControlCore Core;
 
+        /// <summary>   GDI オブジェクトの解放 (GetHbitmap のハンドル) </summary>
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         #endregion
 
         #region プロパティ
@@ -805,6 +809,11 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUIController
             }
             Int32 expDate = 0;
             streamdata = ctrlmgr.UserLoginDlg(capString, (Int32)bitmap, expDate);
+            // The handle from GetHbitmap is ours to delete; gdi32 exists on Windows only.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                DeleteObject(bitmap);
+            }
             if (streamdata != 0)
             {
                 // Success needs both a nonzero return and ErrorCode 0. A nonzero return with an
