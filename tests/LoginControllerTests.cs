@@ -106,7 +106,7 @@ public class LoginControllerTests
     [Fact]
     public void ServerDialogLoginEndsWhenTheServerCannotBeConnected()
     {
-        TestData.Server(TestData.User("alice", "pw", "Alice"));
+        TestData.Server();
         Registry.LocalMachine.DeleteSubKeyTree(TestData.ServerKey);
         bool result = true;
         var thread = new System.Threading.Thread(() =>
