@@ -809,7 +809,7 @@ namespace WingSALD_II.LSSSolleniaAtstLoginUIController
             }
             Int32 expDate = 0;
             streamdata = ctrlmgr.UserLoginDlg(capString, (Int32)bitmap, expDate);
-            // The handle from GetHbitmap is ours to delete; gdi32 exists on Windows only.
+            // The handle from GetHbitmap is ours to delete; DeleteObject exists on Windows only.
             if (Environment.OSVersion.Platform == PlatformID.Win32NT)
             {
                 DeleteObject(bitmap);
